@@ -23,6 +23,7 @@ namespace Subassembly {
 				requireCompile = true;
 			} else {
 				if ( !File.Exists(templateFile) ) {
+					InitializeMethods(subassemblyProxyDllPath);
 					return;
 				} else {
 					DateTime dll_writetime = File.GetLastWriteTime(subassemblyProxyDllPath);

@@ -40,6 +40,8 @@ public class SubassemblyTests {
 		Assert.StartsWith("Draw ", Run("Draw"));
 		File.SetLastWriteTime(Template, File.GetLastWriteTime(Proxy).AddHours(1));
 		Assert.StartsWith("Drawn ", Run("Draw"));
+		File.Delete(Template);
+		Assert.StartsWith("Drawn ", Run("Draw"));
 	}
 
 	[Fact]
